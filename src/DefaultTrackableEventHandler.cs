@@ -97,6 +97,8 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
         foreach (Collider component in colliderComponents)
             component.enabled = false;
        
+		tracking = false;
+		Menu.instance.tracking = false;
         Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " lost");
     }
     #endregion // PRIVATE_METHODS

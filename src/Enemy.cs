@@ -110,7 +110,7 @@ public class Enemy : MonoBehaviour {
 						animator.SetBool("Walk", true);						
 					}
 					else {
-						chaseCount += Time.fixedDeltaTime;
+						chaseCount += Time.deltaTime;
 					}
 				}
 			}
@@ -222,11 +222,11 @@ public class Enemy : MonoBehaviour {
 		
 		GameObject go = (GameObject) Instantiate(textEffect);
 		go.transform.position = transform.position + new Vector3(0,1,0);
-		go.SendMessage("SetText", 1000);
+		go.SendMessage("SetText", point);
 		go.SendMessage("SetTween", transform);
 		
 		health -= point;
-		if(health < 0){
+		if(health <= 0){
 			health = 0;
 			
 			// Turning the collider off stops further contact attacks.
@@ -247,7 +247,7 @@ public class Enemy : MonoBehaviour {
 	
 	void Damage (int point) {	
 		health -= point;
-		if(health < 0){
+		if(health <= 0){
 			health = 0;
 			collider.enabled = false;
 			animator.Play("Die");

@@ -252,7 +252,6 @@ public static class Random {
 
 public static class Time {
 	public static float deltaTime;
-	public static float fixedDeltaTime = 0.02f;
 }
 
 public static class Debug {

@@ -46,10 +46,10 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void DamageKillsBelowZeroAndTheEnemyIsGoneTwoSecondsLater () {
+	public void DamageKillsAtZeroAndTheEnemyIsGoneTwoSecondsLater () {
 		new GameObject("Tower");
-		enemy.SendMessage("Damage", 200);
-		Assert.True(enemy.GetHp() == 0 && State("Idle") && Channel(2) == enemy.hit);
+		enemy.SendMessage("Damage", 199);
+		Assert.True(enemy.health == 1 && State("Idle") && Channel(2) == enemy.hit);
 		enemy.SendMessage("Damage", 1);
 		Assert.True(!enemy.collider.enabled && State("Die") && Channel(2) == enemy.die);
 		Assert.Equal(1, Logged("Win has no"));
@@ -92,9 +92,9 @@ public class GameTests {
 		Scene.Play(1);
 		Assert.Equal(player, At);
 		Assert.False(animator.GetBool("Run") || animator.GetBool("Walk"));
-		Scene.Play(5.5f);
+		Scene.Play(1.5f);
 		Assert.False(animator.GetBool("Walk"));
-		Scene.Play(0.5f);
+		Scene.Play(0.125f);
 		Assert.True(animator.GetBool("Walk") && At.x < 1);
 	}
 
