@@ -68,7 +68,7 @@ public class Enemy : MonoBehaviour {
 	}
 	
 	public float GetHp () {
-		return (float) health / (float) maxHealth;
+		return (float) health / maxHealth;
 	}
 	
 	// Update is called once per frame
