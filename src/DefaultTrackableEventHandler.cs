@@ -15,7 +15,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
  
 	
 	
-    #region UNTIY_MONOBEHAVIOUR_METHODS
+    #region UNITY_MONOBEHAVIOUR_METHODS
     
     void Start()
     {
@@ -28,7 +28,7 @@ public class DefaultTrackableEventHandler : MonoBehaviour,
         }
     }
  
-	#endregion // UNTIY_MONOBEHAVIOUR_METHODS
+	#endregion // UNITY_MONOBEHAVIOUR_METHODS
  
  
  
